@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
 using DXControls;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -547,7 +549,7 @@ namespace uBenchmark
 		{
 			String use_advanced_physx, use_tesselation, use_ssaa, dx_api, resolution;
 			uint resolution_index = bp._resolution._res_index;
-			if (chkSSAA.Checked)
+			if (bp._ssaa != 0)
 				use_ssaa = "ON; ";
 			else
 				use_ssaa = "OFF; ";
@@ -1389,6 +1391,123 @@ namespace uBenchmark
 			int shift_index = (lbPresets.SelectedIndex == 0) ? 0 : (lbPresets.SelectedIndex - 1);
 			lbPresets.Items.Remove(lbPresets.SelectedItem);
 			lbPresets.SelectedIndex = (lbPresets.Items.Count == 0) ? -1 : shift_index;
+		}
+
+		private void benchmark_window_Load(object sender, EventArgs e)
+		{
+			// what the device supports
+			cbDirectX.Items.Add("DirectX 10");
+			if (direct3d_device.supports_direct3d_11())
+				cbDirectX.Items.Add("DirectX 11");
+			foreach (System.Drawing.Size mode in display_modes.of_primary_output().Distinct().OrderBy(mode => mode.Width).ThenBy(mode => mode.Height))
+			{
+				cbResolution.Items.Add(new resolution_params((ushort)mode.Width, (ushort)mode.Height, (uint)cbResolution.Items.Count));
+			}
+			cbScene.Items.AddRange(new object[] {
+			"Metro 2033 Redux",
+			"Metro Last Light Redux"});
+
+			chkLoadLast.Checked = Convert.ToBoolean(Registry.GetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "LoadLast", false));
+			chkSaveOnExit.Checked = Convert.ToBoolean(Registry.GetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "AutoSaveChanges", false));
+			String[] last_presets = Registry.GetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "预设", null) as String[];
+			if (_load_last_preset && last_presets != null)
+			{
+				foreach (String file in last_presets)
+				{
+					bench_params prms = new bench_params(Path.GetFileName(file), 0, 0, 0, 0, 0, 0, 0, 0, false, false, 0, 3);
+					if (!prms.load(file)) prms.Dispose();
+					else
+					{
+						check_supported_api_and_resolutions(prms);
+						lbPresets.Items.Add(prms);
+					}
+				}
+				if (lbPresets.Items.Count > 0)
+					lbPresets.SelectedIndex = 0;
+			}
+		}
+
+		private void btnNewPreset_Click(object sender, EventArgs e)
+		{
+			lbPresets.Items.Add(new bench_params(unique_preset_name("Preset"), 0, 0, 0, 0, 0, 0, 0, 0, false, false, 0, 3));
+			lbPresets.SelectedIndex = lbPresets.Items.Count - 1;
+		}
+
+		private void btnClonePreset_Click(object sender, EventArgs e)
+		{
+			bench_params src = (bench_params)lbPresets.SelectedItem;
+			lbPresets.Items.Add(new bench_params(unique_preset_name(src._name), src._dx_api, src._resolution._res_width, src._resolution._res_height,
+				src._resolution._res_index, src._quality, src._texture_filtering, src._tesselation, src._ssaa, src._physx, src._blur_level, src._scene, src._runs));
+			lbPresets.SelectedIndex = lbPresets.Items.Count - 1;
+		}
+
+		// the name itself when no preset has it, else the name with the first free number
+		private String unique_preset_name(String name)
+		{
+			String unique_name = name;
+			for (int number = 2; lbPresets.Items.Cast<bench_params>().Any(prms => prms._name == unique_name); ++number)
+				unique_name = name + " (" + number + ")";
+			return unique_name;
+		}
+
+		private unsafe void run_benchmark_list(bool selected_only)
+		{
+			String dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "results", DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture));
+			Directory.CreateDirectory(dir);
+			pbReportBackground.Image.Save(Path.Combine(dir, "report_background.jpg"), System.Drawing.Imaging.ImageFormat.Jpeg);
+			for (int i = 0; i < lbPresets.Items.Count; ++i)
+			{
+				if (selected_only && i != lbPresets.SelectedIndex)
+					continue;
+				bench_params bp = (bench_params)lbPresets.Items[i];
+				// the game writes each run's frame times to a line of this file
+				String frames_file = Path.GetTempFileName();
+				String game_args = "-scene " + bp._scene + " -width " + bp._resolution._res_width + " -height " + bp._resolution._res_height +
+					" -dx_api " + bp._dx_api + " -quality " + bp._quality + " -texture_filtering " + bp._texture_filtering +
+					" -motion_blur " + bp._blur_level + " -ssaa " + bp._ssaa + " -tesselation " + bp._tesselation + " -physx " + bp._physx +
+					" -runs " + bp._runs + " -output \"" + frames_file + "\"";
+				Process game = Process.Start(new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MetroLL.exe"), game_args) { UseShellExecute = false });
+				game.WaitForExit();
+				uint[][] frame_times = File.ReadAllLines(frames_file).Select(line => line.Split(' ').Select(time => uint.Parse(time, CultureInfo.InvariantCulture)).ToArray()).ToArray();
+				File.Delete(frames_file);
+
+				benchmarks_results br = new benchmarks_results(frame_times);
+				File.WriteAllText(Path.Combine(dir, bp._name + ".html"), create_html_header() + create_html_preset_report(bp, &br, dir) + "</html>");
+				br.free();
+			}
+		}
+
+		private unsafe string create_html_run_report(bench_params bp, benchmarks_results* br, string dir)
+		{
+			CultureInfo locale = new CultureInfo("en-US");
+			String rows = "";
+			for (uint run = 0; run < br->size(); ++run)
+			{
+				uint frames = br->at(run)->size();
+				uint time = 0, min_frame_time = uint.MaxValue, max_frame_time = 0;
+				for (int i = 0; i < frames; ++i)
+				{
+					uint frame_time = br->at(run)->at(i);
+					time += frame_time;
+					min_frame_time = Math.Min(min_frame_time, frame_time);
+					max_frame_time = Math.Max(max_frame_time, frame_time);
+				}
+				// the top of the fps axis is the next ten over the fastest frame
+				float max_fps = fps_float(1, min_frame_time);
+				String file = bp._name + " run " + Convert.ToString(run + 1, locale);
+				create_svg_and_csv(bp, br, Path.Combine(dir, file), (uint)(Math.Ceiling(max_fps / 10.0) * 10), (float)(time / 1e6), run);
+				rows = rows + "<tr>" +
+					"<td>Run " + Convert.ToString(run + 1, locale) + "<br />" +
+					"Frames: " + Convert.ToString(frames, locale) + "<br />" +
+					"Length: " + (time / 1e6).ToString("0.000", locale) + " s<br />" +
+					"Average FPS: " + fps_float(frames, time).ToString("0.0", locale) + "<br />" +
+					"Minimum FPS: " + fps_float(1, max_frame_time).ToString("0.0", locale) + "<br />" +
+					"Maximum FPS: " + max_fps.ToString("0.0", locale) + "</td>" +
+					"<td><img src=\"" + Uri.EscapeDataString(file + ".svg") + "\" width=\"720\" alt=\"graph\" /><br />" +
+					"<a href=\"" + Uri.EscapeDataString(file + ".csv") + "\">CSV</a></td>" +
+					"</tr>";
+			}
+			return rows + "</table></div></div></body>";
 		}
 
 	}
