@@ -31,7 +31,7 @@ namespace uBenchmark
 
 		private static string[] motion_blur = new string[] { "Disabled", "Disabled", "Camera", "Camera + objects (DX10+)" };
 		private static string[] skin_shading = new string[] { "Disabled", "Disabled", "Simple", "Sub-scattering" };
-		private static string[] bump_mpping = new string[] { "Coarse", "Coarse", "Precise", "Precise" };
+		private static string[] bump_mapping = new string[] { "Coarse", "Coarse", "Precise", "Precise" };
 		private static string[] soft_particles = new string[] { "Disabled", "Disabled", "Enabled", "Enabled" };
 		private static string[] shadow_resolution = new string[] { "2.35 Mpix", "4.19 Mpix", "6.55 Mpix", "9.43 Mpix" };
 		private static string[] light_material_interaction = new string[] { "普通", "普通", "普通", "Full" };
@@ -125,7 +125,7 @@ namespace uBenchmark
 			}
 
 			resolution_params resulting_res_param = bp._resolution;
-			// manully detect if setting changed
+			// manually detect if setting changed
 			if ((new_res_param._res_width != resulting_res_param._res_width) ||
 				(new_res_param._res_height != resulting_res_param._res_height) ||
 				(new_res_param._res_index != resulting_res_param._res_index) ||
@@ -281,15 +281,15 @@ namespace uBenchmark
 
 			if ((br->size() > run) && (br->at(run)->size() > 9)) // simply because m'nah we wanna 9 frames for stats
 			{
-				float time_units_per_pixel_x = (float)(3700.0 / (bench_time + 0.0));
-				float fps_units_per_pixel_y = (float)(2260.0 / ((float)max_fps + 0.0));
+				float pixels_per_second_x = (float)(3700.0 / (bench_time + 0.0));
+				float pixels_per_fps_y = (float)(2260.0 / ((float)max_fps + 0.0));
 
 				trace_fill_group.SetAttribute("id", "traceFillGroupNode");
 				trace_fill_group.SetAttribute("stroke", "#000080");
 				trace_fill_group.SetAttribute("fill", "url(#GradientRedGreen)");
 				trace_fill_group.SetAttribute("stroke-width", "1");
 				XmlElement trace_fill_path = svg_doc.CreateElement("path");
-				float time_unit_per_frame = 0;
+				float elapsed_time = 0;
 
 				for (uint i = 3; i < br->at(run)->size() - 3; ++i)
 				{
@@ -298,15 +298,15 @@ namespace uBenchmark
 					if (i == 3)
 					{
 						svg_path = " M " + Convert.ToString(svg_image_x_zero, locale) + " " + 
-							Convert.ToString((float)(svg_image_height_zero - frame_fps * fps_units_per_pixel_y), locale) + " L ";
+							Convert.ToString((float)(svg_image_height_zero - frame_fps * pixels_per_fps_y), locale) + " L ";
 					}
 					else
 					{
-						time_unit_per_frame = (float)(time_unit_per_frame + frame_time_secs);
-						svg_path = svg_path + Convert.ToString(((float)(time_unit_per_frame * time_units_per_pixel_x) + svg_image_x_zero), locale) + 
-							" " + Convert.ToString((float)(svg_image_height_zero - frame_fps * fps_units_per_pixel_y), locale) + " ";
+						elapsed_time = (float)(elapsed_time + frame_time_secs);
+						svg_path = svg_path + Convert.ToString(((float)(elapsed_time * pixels_per_second_x) + svg_image_x_zero), locale) + 
+							" " + Convert.ToString((float)(svg_image_height_zero - frame_fps * pixels_per_fps_y), locale) + " ";
 					}
-					w.Write(Convert.ToString((int)(i - 3u), locale) + ", " + Convert.ToString(frame_fps, locale) + ", " + Convert.ToString(time_unit_per_frame, locale) + "\n");
+					w.Write(Convert.ToString((int)(i - 3u), locale) + ", " + Convert.ToString(frame_fps, locale) + ", " + Convert.ToString(elapsed_time, locale) + "\n");
 				}
 				svg_path = svg_path + Convert.ToString((svg_image_x_zero + svg_image_x_edge_distance), locale) + " " + Convert.ToString(svg_image_height_zero, locale) + " " +
 					Convert.ToString(svg_image_x_zero, locale) + " " + Convert.ToString(svg_image_height_zero, locale) + " z ";
@@ -323,8 +323,7 @@ namespace uBenchmark
 			float time_svg_line_distance = (float)(3700.0 / ((bench_time + 0.0) / 5.0));
 			float x_set_distance = svg_image_x_zero;
 			String x_grid_path_data = "";
-			String x_numbers_path_data = x_grid_path_data;
-			String x_legend_path_data = x_numbers_path_data;
+			String x_pins_path_data = "";
 			
 			XmlElement x_axis_numbers_group = svg_doc.CreateElement("g");
 			x_axis_numbers_group.SetAttribute("id", "xAxisNumbersGroupNode");
@@ -339,8 +338,8 @@ namespace uBenchmark
 				x_numbers.SetAttribute("y",  Convert.ToString(2853, locale));
 				x_numbers.AppendChild(svg_doc.CreateTextNode(Convert.ToString(time_number, locale)));
 				x_axis_numbers_group.AppendChild(x_numbers);
-				x_numbers_path_data = x_numbers_path_data + create_svg_line(x_set_distance, 460, x_set_distance, 2720);
-				x_legend_path_data = x_legend_path_data + create_svg_line(x_set_distance, 2770, x_set_distance, 2720);
+				x_grid_path_data = x_grid_path_data + create_svg_line(x_set_distance, 460, x_set_distance, 2720);
+				x_pins_path_data = x_pins_path_data + create_svg_line(x_set_distance, 2770, x_set_distance, 2720);
 				x_set_distance = (float)(x_set_distance + time_svg_line_distance);
 				time_number = time_number + 5;
 			}
@@ -349,22 +348,21 @@ namespace uBenchmark
 			grid_path_x.SetAttribute("fill", "none");
 			grid_path_x.SetAttribute("stroke", "#C0C0FF");
 			grid_path_x.SetAttribute("stroke-width", "5");
-			grid_path_x.SetAttribute("d", x_numbers_path_data);
+			grid_path_x.SetAttribute("d", x_grid_path_data);
 			svg_doc.DocumentElement.AppendChild(grid_path_x);
 			XmlElement x_pin_path = svg_doc.CreateElement("path");
 			x_pin_path.SetAttribute("id", "xAxisPinsPathNode");
 			x_pin_path.SetAttribute("fill", "none");
 			x_pin_path.SetAttribute("stroke", "#000000");
 			x_pin_path.SetAttribute("stroke-width", "7");
-			x_pin_path.SetAttribute("d", x_legend_path_data);
+			x_pin_path.SetAttribute("d", x_pins_path_data);
 			svg_doc.DocumentElement.AppendChild(x_pin_path);
 			svg_doc.DocumentElement.AppendChild(x_axis_numbers_group);
 
 			float fps_svg_line_distance = (float)(-2260.0 / (((float)max_fps + 0.0) / 10.0));
 			float y_set_distance = svg_image_height_zero;
 			String y_grid_path_data = "";
-			String y_numbers_path_data = y_grid_path_data;
-			String y_legend_path_data = y_numbers_path_data;
+			String y_pins_path_data = "";
 			
 			XmlElement y_axis_numbers_group = svg_doc.CreateElement("g");
 			y_axis_numbers_group.SetAttribute("id", "yAxisNumbersGroupNode");
@@ -379,8 +377,8 @@ namespace uBenchmark
 				y_numbers.SetAttribute("y", Convert.ToString(y_set_distance + 15, locale));
 				y_numbers.AppendChild(svg_doc.CreateTextNode(Convert.ToString(fps_number, locale)));
 				y_axis_numbers_group.AppendChild(y_numbers);
-				y_numbers_path_data = y_numbers_path_data + create_svg_line((svg_image_x_zero), y_set_distance, (svg_image_x_zero + svg_image_x_edge_distance), y_set_distance);
-				y_legend_path_data = y_legend_path_data + create_svg_line((svg_image_x_zero), y_set_distance, (svg_image_x_zero - 50), y_set_distance);
+				y_grid_path_data = y_grid_path_data + create_svg_line((svg_image_x_zero), y_set_distance, (svg_image_x_zero + svg_image_x_edge_distance), y_set_distance);
+				y_pins_path_data = y_pins_path_data + create_svg_line((svg_image_x_zero), y_set_distance, (svg_image_x_zero - 50), y_set_distance);
 				y_set_distance = (float)(y_set_distance + fps_svg_line_distance);
 				fps_number = fps_number + 10;
 			}
@@ -389,7 +387,7 @@ namespace uBenchmark
 			grid_path_y.SetAttribute("fill", "none");
 			grid_path_y.SetAttribute("stroke", "#C0C0FF");
 			grid_path_y.SetAttribute("stroke-width", "5");
-			grid_path_y.SetAttribute("d", y_numbers_path_data);
+			grid_path_y.SetAttribute("d", y_grid_path_data);
 			svg_doc.DocumentElement.AppendChild(grid_path_y);
 
 			XmlElement y_pin_path = svg_doc.CreateElement("path");
@@ -397,7 +395,7 @@ namespace uBenchmark
 			y_pin_path.SetAttribute("fill", "none");
 			y_pin_path.SetAttribute("stroke", "#000000");
 			y_pin_path.SetAttribute("stroke-width", "7");
-			y_pin_path.SetAttribute("d", y_legend_path_data);
+			y_pin_path.SetAttribute("d", y_pins_path_data);
 			svg_doc.DocumentElement.AppendChild(y_pin_path);
 			svg_doc.DocumentElement.AppendChild(y_axis_numbers_group);
 
@@ -475,14 +473,14 @@ namespace uBenchmark
 			legend_group.SetAttribute("stroke-width", "40");
 			svg_doc.DocumentElement.AppendChild(legend_group);
 			
-			XmlElement a_path = svg_doc.CreateElement("path");
-			a_path.SetAttribute("shape-rendering", "crispEdges");
-			a_path.SetAttribute("fill", "none");
-			a_path.SetAttribute("stroke", "#000000");
-			a_path.SetAttribute("stroke-width", "12");
-			a_path.SetAttribute("d", create_svg_line(svg_image_x_zero, (float)(460 - 55), svg_image_x_zero, (float)(svg_image_height_zero + 55))
+			XmlElement axes_path = svg_doc.CreateElement("path");
+			axes_path.SetAttribute("shape-rendering", "crispEdges");
+			axes_path.SetAttribute("fill", "none");
+			axes_path.SetAttribute("stroke", "#000000");
+			axes_path.SetAttribute("stroke-width", "12");
+			axes_path.SetAttribute("d", create_svg_line(svg_image_x_zero, (float)(460 - 55), svg_image_x_zero, (float)(svg_image_height_zero + 55))
 				 + create_svg_line((float)(svg_image_x_zero - 55), svg_image_height_zero, (float)(svg_image_x_zero + svg_image_x_edge_distance + 55), svg_image_height_zero));
-			svg_doc.DocumentElement.AppendChild(a_path);
+			svg_doc.DocumentElement.AppendChild(axes_path);
 
 			svg_doc.Save(path + ".svg");
 		}
@@ -676,7 +674,7 @@ namespace uBenchmark
 			this.btnRunAll.TabIndex = 5;
 			this.btnRunAll.Text = "运行所有";
 			this.btnRunAll.UseVisualStyleBackColor = true;
-			this.btnRunAll.Click += new System.EventHandler(this.btnRunBenchmark_Click);
+			this.btnRunAll.Click += new System.EventHandler(this.btnRunAll_Click);
 			// 
 			// grpPresets
 			// 
@@ -1111,8 +1109,8 @@ namespace uBenchmark
 
 		private void benchmark_window_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// save non-saved presets list
-			String[] non_saved_presets = new String[] { };
+			// save non-saved presets, remember the list
+			String[] last_presets = new String[] { };
 			for (int i = 0; i < lbPresets.Items.Count; ++i)
 			{
 				bench_params obj = (bench_params)lbPresets.Items[i];
@@ -1134,10 +1132,10 @@ namespace uBenchmark
 								continue;
 					}
 				}
-				Array.Resize(ref non_saved_presets, non_saved_presets.Length + 1);
-				non_saved_presets.SetValue(obj.file_name(), non_saved_presets.Length - 1);
+				Array.Resize(ref last_presets, last_presets.Length + 1);
+				last_presets.SetValue(obj.file_name(), last_presets.Length - 1);
 			}
-			Registry.SetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "预设", non_saved_presets);
+			Registry.SetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "预设", last_presets);
 		}
 
 		private void cbDirectX_SelectedIndexChanged(object sender, EventArgs e)
@@ -1309,7 +1307,7 @@ namespace uBenchmark
 			Close();
 		}
 
-		private void btnRunBenchmark_Click(object sender, EventArgs e)
+		private void btnRunAll_Click(object sender, EventArgs e)
 		{
 			if (lbPresets.Items.Count == 1 || MessageBox.Show("You have selected multiple presets to run in sequence and this might take a while. Do you really want to start?", "Warning", MessageBoxButtons.YesNo) == DialogResult.Yes)
 				run_benchmark_list(false);
