@@ -143,23 +143,19 @@ namespace uBenchmark
 
 		private void update_params_access()
 		{
-			byte any_preset = (byte)((lbPresets.Items.Count > 0) ? 0x01 : 0x00);
-			btnRunAll.Enabled = (any_preset == 0x01);
-			bool selected_preset = (lbPresets.SelectedIndex >= 0) ? true : false;
+			btnRunAll.Enabled = lbPresets.Items.Count > 0;
+			bool selected_preset = lbPresets.SelectedIndex >= 0;
 			btnRunSelected.Enabled = selected_preset;
 			grpParams.Enabled = selected_preset;
 			btnDeletePreset.Enabled = selected_preset;
 			btnClonePreset.Enabled = selected_preset;
 			btnSavePreset.Enabled = selected_preset;
-			if (selected_preset == true)
+			if (selected_preset)
 			{
 				bench_params selected_bp = (bench_params)lbPresets.Items[lbPresets.SelectedIndex];
-				byte use_dx_11 = (byte)((selected_bp._dx_api == 0x01) ? 0x01 : 0x00);
-				grpDirectX11.Enabled = (use_dx_11 == 0x01);
-				byte tesselation_enabled = (byte)((selected_bp._dx_api == 1) ? 0x01 : 0x00);
-				cbTesselation.Enabled = (tesselation_enabled == 0x01);
-				byte preset_not_saved = (byte)((selected_bp._saved == false) ? 0x01 : 0x00);
-				btnSavePreset.Enabled = (preset_not_saved == 0x01);
+				grpDirectX11.Enabled = selected_bp._dx_api == 1;
+				cbTesselation.Enabled = selected_bp._dx_api == 1;
+				btnSavePreset.Enabled = !selected_bp._saved;
 			}
 		}
 
@@ -203,20 +199,18 @@ namespace uBenchmark
 
 				selected_prs._resolution._res_width = res_param._res_width;
 				selected_prs._resolution._res_height = res_param._res_height;
-				cbQuality.SelectedIndex = (int)(selected_prs._quality);
-				cbTextureFiltering.SelectedIndex = (int)(selected_prs._texture_filtering);
-				cbMotionBlur.SelectedIndex = (selected_prs._blur_level) ? 1 : 0;
-				byte use_ssaa = (byte)((selected_prs._ssaa == 0x00) ? 0x00 : 0x01);
-				chkSSAA.Checked = (use_ssaa == 0x01);
+				cbQuality.SelectedIndex = selected_prs._quality;
+				cbTextureFiltering.SelectedIndex = selected_prs._texture_filtering;
+				cbMotionBlur.SelectedIndex = selected_prs._blur_level ? 1 : 0;
+				chkSSAA.Checked = selected_prs._ssaa != 0;
 				chkPhysX.Checked = selected_prs._physx;
-				cbTesselation.SelectedIndex = (int)(selected_prs._tesselation);
+				cbTesselation.SelectedIndex = selected_prs._tesselation;
 				if (cbScene.Items.Count <= selected_prs._scene)
 				{
 					selected_prs._scene = (ushort)(cbScene.Items.Count - 1);
 				}
-				cbScene.SelectedIndex = (int)(selected_prs._scene);
-				decimal temp = (decimal)(selected_prs._runs);
-				numRuns.Value = temp;
+				cbScene.SelectedIndex = selected_prs._scene;
+				numRuns.Value = selected_prs._runs;
 			}
 		}
 
@@ -1144,8 +1138,7 @@ namespace uBenchmark
 			{
 				if (((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._dx_api != (ushort)cbDirectX.SelectedIndex)
 				{
-					ushort dx_api = (ushort)cbDirectX.SelectedIndex;
-					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._dx_api = dx_api;
+					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._dx_api = (ushort)cbDirectX.SelectedIndex;
 					if (cbDirectX.SelectedIndex < 1)
 					{ cbTesselation.SelectedIndex = 0; cbTesselation.Enabled = false; }
 					else
@@ -1161,13 +1154,11 @@ namespace uBenchmark
 			{
 				resolution_params resolution_prms = (resolution_params)(cbResolution.Items[cbResolution.SelectedIndex]);
 				bench_params obj_prms = (bench_params)(lbPresets.Items[lbPresets.SelectedIndex]);
-				resolution_params current_resolution = obj_prms._resolution;
-				ushort resolution_prms_width = resolution_prms._res_width;
-				if (current_resolution._res_width != resolution_prms_width ||
-					current_resolution._res_height != resolution_prms._res_height ||
-					current_resolution._res_index != resolution_prms._res_index)
+				if (obj_prms._resolution._res_width != resolution_prms._res_width ||
+					obj_prms._resolution._res_height != resolution_prms._res_height ||
+					obj_prms._resolution._res_index != resolution_prms._res_index)
 				{
-					current_resolution._res_width = resolution_prms_width;
+					obj_prms._resolution._res_width = resolution_prms._res_width;
 					obj_prms._resolution._res_height = resolution_prms._res_height;
 					obj_prms._resolution._res_index = resolution_prms._res_index;
 					lbPresets.Items[lbPresets.SelectedIndex] = obj_prms;
@@ -1183,8 +1174,7 @@ namespace uBenchmark
 				update_quality_descriptions();
 				if (((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._quality != (ushort)cbQuality.SelectedIndex)
 				{
-					ushort quality = (ushort)cbQuality.SelectedIndex;
-					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._quality = quality;
+					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._quality = (ushort)cbQuality.SelectedIndex;
 					mark_preset_unsaved((uint)lbPresets.SelectedIndex);
 				}
 			}
@@ -1196,8 +1186,7 @@ namespace uBenchmark
 			{
 				if ((((bench_params)lbPresets.SelectedItem)._texture_filtering != (ushort)cbTextureFiltering.SelectedIndex))
 				{
-					ushort texture_filtering = (ushort)cbTextureFiltering.SelectedIndex;
-					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._texture_filtering = texture_filtering;
+					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._texture_filtering = (ushort)cbTextureFiltering.SelectedIndex;
 					mark_preset_unsaved((uint)lbPresets.SelectedIndex);
 				}
 			}
@@ -1209,8 +1198,7 @@ namespace uBenchmark
 			{
 				if (((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._scene != (ushort)cbScene.SelectedIndex)
 				{
-					ushort scene = (ushort)cbScene.SelectedIndex;
-					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._scene = scene;
+					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._scene = (ushort)cbScene.SelectedIndex;
 					mark_preset_unsaved((uint)lbPresets.SelectedIndex);
 				}
 			}
@@ -1223,16 +1211,14 @@ namespace uBenchmark
 
 		private void chkLoadLast_CheckedChanged(object sender, EventArgs e)
 		{
-			byte use_last = (byte)(chkLoadLast.Checked ? 0x01 : 0x00);
-			_load_last_preset = (use_last == 0x01);
-			Registry.SetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "LoadLast", use_last == 0x01);
+			_load_last_preset = chkLoadLast.Checked;
+			Registry.SetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "LoadLast", chkLoadLast.Checked);
 		}
 
 		private void chkSaveOnExit_CheckedChanged(object sender, EventArgs e)
 		{
-			byte auto_save = (byte)(chkSaveOnExit.Checked ? 0x01 : 0x00);
-			_save_changes_on_exit = (auto_save == 0x01);
-			Registry.SetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "AutoSaveChanges", auto_save == 0x01);
+			_save_changes_on_exit = chkSaveOnExit.Checked;
+			Registry.SetValue("HKEY_CURRENT_USER\\Software\\nortaTro\\MetroLL\\Benchmark", "AutoSaveChanges", chkSaveOnExit.Checked);
 		}
 
 		private void numRuns_ValueChanged(object sender, EventArgs e)
@@ -1263,11 +1249,10 @@ namespace uBenchmark
 		{
 			if (lbPresets.SelectedIndex >= 0)
 			{
-				byte allow_blur = (byte)((cbMotionBlur.SelectedIndex == 0) ? 0x00 : 0x01);
-				if (((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._blur_level != (allow_blur == 0x01))
+				bool allow_blur = cbMotionBlur.SelectedIndex != 0;
+				if (((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._blur_level != allow_blur)
 				{
-					byte blur_level = (byte)((cbMotionBlur.SelectedIndex == 0) ? 0x00 : 0x01);
-					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._blur_level = (blur_level == 0x01);
+					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._blur_level = allow_blur;
 					mark_preset_unsaved((uint)lbPresets.SelectedIndex);
 				}
 			}
@@ -1275,9 +1260,8 @@ namespace uBenchmark
 
 		private void chkSSAA_CheckedChanged(object sender, EventArgs e)
 		{
-			ushort ssaa = ((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._ssaa;
-			ushort ssaa_value = (ushort)((chkSSAA.Checked) ? 0x01 : 0x00);
-			if ( ssaa != ssaa_value) 
+			ushort ssaa_value = (ushort)(chkSSAA.Checked ? 1 : 0);
+			if (((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._ssaa != ssaa_value)
 			{
 				((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._ssaa = ssaa_value;
 				mark_preset_unsaved((uint)lbPresets.SelectedIndex);
@@ -1290,8 +1274,7 @@ namespace uBenchmark
 			{
 				if (((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._tesselation != (ushort)cbTesselation.SelectedIndex)
 				{
-					ushort tesselation = (ushort)(cbTesselation.SelectedIndex);
-					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._tesselation = tesselation;
+					((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._tesselation = (ushort)cbTesselation.SelectedIndex;
 					mark_preset_unsaved((uint)lbPresets.SelectedIndex);
 				}
 			}
@@ -1339,13 +1322,9 @@ namespace uBenchmark
 								lbPresets.SelectedIndex = i;
 								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._dx_api = prms._dx_api;
 
-								resolution_params previous_resolution_pr;
-								resolution_params previous_resolution_pr2 = prms._resolution;
-								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._resolution._res_height = previous_resolution_pr2._res_height;
-								previous_resolution_pr = prms._resolution;
-								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._resolution._res_width = previous_resolution_pr._res_width;
-								resolution_params previous_resolution_pr3 = prms._resolution;
-								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._resolution._res_index = previous_resolution_pr3._res_index;
+								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._resolution._res_height = prms._resolution._res_height;
+								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._resolution._res_width = prms._resolution._res_width;
+								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._resolution._res_index = prms._resolution._res_index;
 
 								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._quality = prms._quality;
 								((bench_params)lbPresets.Items[lbPresets.SelectedIndex])._texture_filtering = prms._texture_filtering;
