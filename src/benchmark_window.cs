@@ -275,8 +275,8 @@ namespace uBenchmark
 
 			if ((br->size() > run) && (br->at(run)->size() > 9)) // simply because m'nah we wanna 9 frames for stats
 			{
-				float pixels_per_second_x = (float)(3700.0 / (bench_time + 0.0));
-				float pixels_per_fps_y = (float)(2260.0 / ((float)max_fps + 0.0));
+				float pixels_per_second_x = (float)(svg_image_x_edge_distance / (double)bench_time);
+				float pixels_per_fps_y = (float)(2260.0 / max_fps);
 
 				trace_fill_group.SetAttribute("id", "traceFillGroupNode");
 				trace_fill_group.SetAttribute("stroke", "#000080");
@@ -287,18 +287,18 @@ namespace uBenchmark
 
 				for (uint i = 3; i < br->at(run)->size() - 3; ++i)
 				{
-					double frame_time_secs = (float)(br->at(run)->at((int)i)) / 1e6;
+					double frame_time_secs = br->at(run)->at((int)i) / 1e6;
 					float frame_fps = (float)(1.0f / frame_time_secs);
 					if (i == 3)
 					{
 						svg_path = " M " + Convert.ToString(svg_image_x_zero, locale) + " " + 
-							Convert.ToString((float)(svg_image_height_zero - frame_fps * pixels_per_fps_y), locale) + " L ";
+							Convert.ToString(svg_image_height_zero - frame_fps * pixels_per_fps_y, locale) + " L ";
 					}
 					else
 					{
 						elapsed_time = (float)(elapsed_time + frame_time_secs);
-						svg_path = svg_path + Convert.ToString(((float)(elapsed_time * pixels_per_second_x) + svg_image_x_zero), locale) + 
-							" " + Convert.ToString((float)(svg_image_height_zero - frame_fps * pixels_per_fps_y), locale) + " ";
+						svg_path = svg_path + Convert.ToString(elapsed_time * pixels_per_second_x + svg_image_x_zero, locale) + 
+							" " + Convert.ToString(svg_image_height_zero - frame_fps * pixels_per_fps_y, locale) + " ";
 					}
 					w.Write(Convert.ToString((int)(i - 3u), locale) + ", " + Convert.ToString(frame_fps, locale) + ", " + Convert.ToString(elapsed_time, locale) + "\n");
 				}
@@ -314,7 +314,7 @@ namespace uBenchmark
 			
 			byte text_size = 80;
 			if (bench_time > 99) text_size = 50;
-			float time_svg_line_distance = (float)(3700.0 / ((bench_time + 0.0) / 5.0));
+			float time_svg_line_distance = (float)(svg_image_x_edge_distance / (bench_time / 5.0));
 			float x_set_distance = svg_image_x_zero;
 			String x_grid_path_data = "";
 			String x_pins_path_data = "";
@@ -332,9 +332,9 @@ namespace uBenchmark
 				x_numbers.SetAttribute("y",  Convert.ToString(2853, locale));
 				x_numbers.AppendChild(svg_doc.CreateTextNode(Convert.ToString(time_number, locale)));
 				x_axis_numbers_group.AppendChild(x_numbers);
-				x_grid_path_data = x_grid_path_data + create_svg_line(x_set_distance, 460, x_set_distance, 2720);
-				x_pins_path_data = x_pins_path_data + create_svg_line(x_set_distance, 2770, x_set_distance, 2720);
-				x_set_distance = (float)(x_set_distance + time_svg_line_distance);
+				x_grid_path_data = x_grid_path_data + create_svg_line(x_set_distance, 460, x_set_distance, svg_image_height_zero);
+				x_pins_path_data = x_pins_path_data + create_svg_line(x_set_distance, 2770, x_set_distance, svg_image_height_zero);
+				x_set_distance = x_set_distance + time_svg_line_distance;
 				time_number = time_number + 5;
 			}
 			XmlElement grid_path_x = svg_doc.CreateElement("path");
@@ -353,7 +353,7 @@ namespace uBenchmark
 			svg_doc.DocumentElement.AppendChild(x_pin_path);
 			svg_doc.DocumentElement.AppendChild(x_axis_numbers_group);
 
-			float fps_svg_line_distance = (float)(-2260.0 / (((float)max_fps + 0.0) / 10.0));
+			float fps_svg_line_distance = (float)(-2260.0 / (max_fps / 10.0));
 			float y_set_distance = svg_image_height_zero;
 			String y_grid_path_data = "";
 			String y_pins_path_data = "";
@@ -373,7 +373,7 @@ namespace uBenchmark
 				y_axis_numbers_group.AppendChild(y_numbers);
 				y_grid_path_data = y_grid_path_data + create_svg_line((svg_image_x_zero), y_set_distance, (svg_image_x_zero + svg_image_x_edge_distance), y_set_distance);
 				y_pins_path_data = y_pins_path_data + create_svg_line((svg_image_x_zero), y_set_distance, (svg_image_x_zero - 50), y_set_distance);
-				y_set_distance = (float)(y_set_distance + fps_svg_line_distance);
+				y_set_distance = y_set_distance + fps_svg_line_distance;
 				fps_number = fps_number + 10;
 			}
 			XmlElement grid_path_y = svg_doc.CreateElement("path");
@@ -472,8 +472,8 @@ namespace uBenchmark
 			axes_path.SetAttribute("fill", "none");
 			axes_path.SetAttribute("stroke", "#000000");
 			axes_path.SetAttribute("stroke-width", "12");
-			axes_path.SetAttribute("d", create_svg_line(svg_image_x_zero, (float)(460 - 55), svg_image_x_zero, (float)(svg_image_height_zero + 55))
-				 + create_svg_line((float)(svg_image_x_zero - 55), svg_image_height_zero, (float)(svg_image_x_zero + svg_image_x_edge_distance + 55), svg_image_height_zero));
+			axes_path.SetAttribute("d", create_svg_line(svg_image_x_zero, 460 - 55, svg_image_x_zero, svg_image_height_zero + 55)
+				 + create_svg_line(svg_image_x_zero - 55, svg_image_height_zero, svg_image_x_zero + svg_image_x_edge_distance + 55, svg_image_height_zero));
 			svg_doc.DocumentElement.AppendChild(axes_path);
 
 			svg_doc.Save(path + ".svg");
@@ -589,7 +589,7 @@ namespace uBenchmark
 
 		private float fps_float(uint frames, uint time)
 		{
-			return (float)((float)frames / ((float)time / 1e6));
+			return (float)(frames / ((float)time / 1e6));
 		}
 
 		#endregion
